@@ -69,8 +69,8 @@ namespace StockCalc
             // again, along with its dependents.
             if (this.Text == "")
             {
-                ClearField( true);
                 ClearAffectedCalculatedFields();
+                ClearField( true);
                 recalcDependencies();
             }
             else

@@ -89,6 +89,18 @@ namespace StockCalc
 
             Assert.Equal("3", price.Text);
             Assert.Equal(Color.Blue, price.ForeColor);
+
+            // A field that no link leads back to is worked out too.
+            CalculatedFields doubled = new CalculatedFields();
+            form.Controls.Add(doubled);
+            total.AddAffectedField(doubled);
+            doubled.CalculateValue += delegate(CalculatedFields sender, EventArgs e)
+            {
+                sender.CalculatedValue = double.Parse(total.DisplayValue) * 2;
+            };
+            TypeAndLeave(doubled, "");
+
+            Assert.Equal("600", doubled.Text);
         }
 
         [Fact]
