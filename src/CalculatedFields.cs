@@ -18,7 +18,7 @@ namespace StockCalc
     {
         public delegate void CalculateValueDelegate(CalculatedFields Sender, EventArgs e);
         
-        List<StockCalc.CalculatedFields> AffectedFields = new List<CalculatedFields>();
+        List<CalculatedFields> AffectedFields = new List<CalculatedFields>();
         public event CalculateValueDelegate CalculateValue;
         public event CalculateValueDelegate CalculationCompleted;
         public enum FieldType {ftFixed, ftCalculated, ftNone };
